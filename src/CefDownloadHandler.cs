@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using CefSharp;
 using BrowserCore.Interfaces;
 
@@ -15,7 +14,7 @@ namespace CefAdapter
         private bool _downloadAnimationSupported;
         private bool _isBrowserCloseAfterDownloadDisabled;
         private int? _currentDownloadId;
-        private Dictionary<int, IDownloadItemCallback> _downloadCallbacks = new Dictionary<int, IDownloadItemCallback>();
+        private IDownloadItemCallback _currentDownloadCallback;
         #region Constructor
 
         public CefDownloadHandler(ICefBrowserEventHandler browserEventHandler, IBrowserCallback browserCallback, IBrowserLogger browserLogger, bool defaultAllowQBResourceAccess, bool downloadAnimationSupported, bool isBrowserCloseAfterDownloadDisabled)
@@ -75,7 +74,7 @@ namespace CefAdapter
             if (downloadItem.IsComplete || downloadItem.IsCancelled)
             {
                 _currentDownloadId = null;
-                _downloadCallbacks.Remove(downloadItem.Id);
+                _currentDownloadCallback = null;
                 if (!_downloadAnimationSupported)
                 {
                     _browserEventHandler.setDownloadInProgress(false);
@@ -101,7 +100,7 @@ namespace CefAdapter
             }
             else if (downloadItem.IsInProgress)
             {
-                _downloadCallbacks[downloadItem.Id] = callback;
+                _currentDownloadCallback = callback;
                 if (_downloadAnimationSupported)
                 {
                     _browserEventHandler.onDownloadProgress(downloadItem);
@@ -114,10 +113,9 @@ namespace CefAdapter
         /// </summary>
         public void cancelCurrentDownload(int id)
         {
-            IDownloadItemCallback callback;
-            if (_downloadCallbacks.TryGetValue(id, out callback))
+            if (id == _currentDownloadId)
             {
-                callback.Cancel();
+                _currentDownloadCallback?.Cancel();
             }
         }
     }

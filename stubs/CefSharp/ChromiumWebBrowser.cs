@@ -3,7 +3,6 @@
 // completes with an unsuccessful result; no page, script result or cookie is made up. On Windows the
 // CefSharp.Wpf package takes its place.
 using System;
-using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -17,15 +16,12 @@ namespace CefSharp.Wpf
     {
         private class ObjectRepository : IJavascriptObjectRepository
         {
-            private readonly Dictionary<string, object> _objects = new Dictionary<string, object>();
-
             public JavascriptBindingSettings Settings { get; } = new JavascriptBindingSettings();
             public IJavascriptNameConverter NameConverter { get; set; }
             public event EventHandler<JavascriptBindingEventArgs> ResolveObject;
 
             public void Register(string name, object objectToBind, bool isAsync = true, BindingOptions options = null)
             {
-                _objects[name] = objectToBind;
             }
         }
 
