@@ -216,7 +216,7 @@ namespace CefAdapter
                 RequestContext context = null;
                 if (!string.IsNullOrEmpty(prevBrowserInstId))
                 {
-                    context = requestContextMap[prevBrowserInstId];
+                    requestContextMap.TryGetValue(prevBrowserInstId, out context);
                     if (context != null)
                     {
                         browser.RequestContext = context;
