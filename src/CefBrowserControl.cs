@@ -107,10 +107,10 @@ namespace CefAdapter
                     {
                         _defaultAllowQBResourceAccess = Boolean.Parse(allowResourceAccessVal);
                     }
-                    if (_workflowRequirelocalFileAccess)
-                    {
-                        _defaultAllowQBResourceAccess = true;
-                    }
+                }
+                if (_workflowRequirelocalFileAccess)
+                {
+                    _defaultAllowQBResourceAccess = true;
                 }
                 if (allowActiveXAccess != null)
                 {
@@ -1483,7 +1483,7 @@ namespace CefAdapter
             {
                 foreach (string whitelistedURL in _whitelistedDomains)
                 {
-                    if (url.EndsWith(whitelistedURL))
+                    if (url == whitelistedURL || url.EndsWith("." + whitelistedURL.TrimStart('.')))
                     {
                         return true;
                     }

@@ -169,7 +169,7 @@ namespace CefAdapter
                             }
                         }
                     }
-                    if (isPdfFile)
+                    if (isPdfFile && Uri.TryCreate(targetUrl, UriKind.Absolute, out Uri pdfUri) && (pdfUri.Scheme == Uri.UriSchemeHttp || pdfUri.Scheme == Uri.UriSchemeHttps))
                     {
                         Process.Start(targetUrl);
                         newBrowser = null;

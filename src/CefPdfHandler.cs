@@ -92,6 +92,7 @@ namespace CefAdapter
 
                 if (browser.Address.Contains("isSaveAsPDF=yes"))
                 {
+                    DeleteLocalCopy(browser.Address.Trim());
                     return true;
                 }
 
@@ -177,7 +178,7 @@ namespace CefAdapter
                 "width:100%; text-align:right; font-size:8px;'><span class=\"pageNumber\"></span><span>/</span><span class=\"totalPages\"></span></div>";
 
             bool success = await
-                 browser.PrintToPdfAsync(outputPDFFilePath, settings);
+                 browser.PrintToPdfAsync(outputPDFFilePath, settings).ConfigureAwait(false);
 
             if (CefPdfHandler.CDRSaveAsPDFFlag)
             {
@@ -221,6 +222,7 @@ namespace CefAdapter
                 //User pressed cancel
                 CefPdfHandler.CDRSaveAsPDFFlag = false;
             }
+            browserPDFSaveDialog.Dispose();
             return outputPath;
         }
 
@@ -276,7 +278,7 @@ namespace CefAdapter
 
                         // This extracts just the file name from the full file path
                         // so it can be used to build save file dialog
-                        defaultFileName = Path.GetFileName(browserAddress);
+                        defaultFileName = Path.GetFileName(defaultFileName);
                         if (string.IsNullOrEmpty(defaultFileName))
                         {
                             defaultFileName = "*.pdf";
@@ -324,7 +326,7 @@ namespace CefAdapter
                 if (time)
                 {
                     String date = DateTime.Now.ToString("yyyy-MM-dd");
-                    defaultFileName = defaultFileName + " " + date;
+                    defaultFileName = Path.GetFileNameWithoutExtension(defaultFileName) + " " + date + Path.GetExtension(defaultFileName);
                 }
             }
 

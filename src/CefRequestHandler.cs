@@ -91,15 +91,15 @@ namespace CefAdapter
 
                 if (CefPdfHandler.CDRSaveAsPDFFlag)
                 {
-                    if (!request.Url.Contains(QBKS) || !request.Url.Contains(QBKS2))
+                    if (!request.Url.Contains(QBKS) && !request.Url.Contains(QBKS2))
                     {
                         CefPdfHandler.CDRSaveAsPDFFlag = true;
+                        return false;
                     }
                     else
                     {
                         CefPdfHandler.CDRSaveAsPDFFlag = false;
                     }
-                    return false;
                 }
 
                 if (request.Url.Contains(QBKS) || request.Url.Contains(QBKS2))
