@@ -250,9 +250,9 @@ namespace CefAdapter
                 if (browserAddress.Contains("fileName"))
                 {
                     
-                    string equalSymbol = "fileName";
-                    int equalSymbolLength = equalSymbol.Length;
-                    browserAddress = browser.Address.Substring(browser.Address.IndexOf(equalSymbol) + equalSymbolLength + 1);
+                    string fileNameKey = "fileName";
+                    int fileNameKeyLength = fileNameKey.Length;
+                    browserAddress = browser.Address.Substring(browser.Address.IndexOf(fileNameKey) + fileNameKeyLength + 1);
                     String andSign = "&";
                     if (browserAddress.Contains(andSign))
                     {
