@@ -273,7 +273,6 @@ namespace CefAdapter
             {
 
                 _browserCallBack = browserCallback;
-                CefEventHHandler evenLoadEnd = new CefEventHHandler(this);
                 if(IsFileDownloadEnabled == true)
                 {
                     browser.DownloadHandler = new CefDownloadHandler(this, browserCallback, _browserLogger, _defaultAllowQBResourceAccess, _downloadAnimationSupported, _isBrowserCloseBrowserAfterDownloadDisabled);
@@ -294,7 +293,7 @@ namespace CefAdapter
                     browser.AddressChanged += Browser_AddressChanged;
                     browser.RequestHandler = new CefRequestHandler(this, _browserLogger);
                 }
-                browser.LoadHandler = evenLoadEnd;
+                browser.LoadHandler = new CefEventHHandler(this);
                 browser.JsDialogHandler = new CefJsDialogHandler();
 
                 // save post loading java script
@@ -672,8 +671,7 @@ namespace CefAdapter
         */
         public void SetOptions(string options)
         {
-            dynamic eo = new System.Dynamic.ExpandoObject();
-            eo = JsonConvert.DeserializeObject<ExpandoObject>(options, new ExpandoObjectConverter());
+            dynamic eo = JsonConvert.DeserializeObject<ExpandoObject>(options, new ExpandoObjectConverter());
             string keyBoardHandler = getValueAgainstKeyFromExpando(eo, _KeyBoardHandlerRequired);
             if (!string.IsNullOrEmpty(keyBoardHandler) && Boolean.TryParse(keyBoardHandler, out bool keybrdHandler) && keybrdHandler == true)
             {
@@ -917,9 +915,7 @@ namespace CefAdapter
         private void Browser_TitleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             string windowTitle = e.NewValue.ToString();
-            IntPtr handle = new IntPtr();
-
-            handle = browser.GetBrowserHost().GetWindowHandle();
+            IntPtr handle = browser.GetBrowserHost().GetWindowHandle();
             // Call back AppShellBrowser to change browser title
             _browserCallBack.onBrowserTitleChanged(ref windowTitle);
 
