@@ -126,7 +126,7 @@ namespace CefAdapter
                             // check if extension is one of the mention below
                             foreach (string resultString in new string[] { ".exe", ".qbo" })
                             {
-                                if (String.Equals(resultString, extension.ToString(), StringComparison.OrdinalIgnoreCase))
+                                if (String.Equals(resultString, extension, StringComparison.OrdinalIgnoreCase))
                                 {
                                     isVaildURLType = false;
                                     break;
@@ -162,7 +162,7 @@ namespace CefAdapter
                         extension = extension.Contains('?') ? extension.Substring(0, extension.LastIndexOf("?")) : extension;
                         foreach (string resultString in new string[] { ".pdf" })
                         {
-                            if (String.Equals(resultString, extension.ToString(), StringComparison.OrdinalIgnoreCase))
+                            if (String.Equals(resultString, extension, StringComparison.OrdinalIgnoreCase))
                             {
                                 isPdfFile = true;
                                 break;
