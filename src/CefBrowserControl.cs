@@ -60,7 +60,7 @@ namespace CefAdapter
         private string _HideModalTitleBar = "HideModalTitleBar";
         private string _SSLCertSupported = "SSLCertSupported";
         private string _ShowProgressBar = "ShowProgressBar";
-        private string _ModalWindow = "WindowType";
+        private string _WindowType = "WindowType";
         private string _DownloadAnimationSupported = "DownloadAnimationSupported";
         private string _PostData = "PostData";
         private string _WorkflowRequirelocalFileAccess = "WorkflowRequirelocalFileAccess";
@@ -848,7 +848,7 @@ namespace CefAdapter
                 _sslCertSupported = true;
             }
 
-            string strModalWindowType = GetBrowserParam(browserParams, _ModalWindow);
+            string strModalWindowType = GetBrowserParam(browserParams, _WindowType);
             if ((string.Equals(strModalWindowType, "Modal", System.StringComparison.CurrentCultureIgnoreCase)) || (string.Equals(strModalWindowType, "Callout", System.StringComparison.CurrentCultureIgnoreCase)))
             {
                 _isModalWindow = true;

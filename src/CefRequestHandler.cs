@@ -23,9 +23,9 @@ namespace CefAdapter
         private bool isPostDataHandlerUsedOnce;
         #region Constructor
 
-        public CefRequestHandler(ICefBrowserEventHandler BrowserHost, IBrowserLogger browserLogger)
+        public CefRequestHandler(ICefBrowserEventHandler browserEventHandler, IBrowserLogger browserLogger)
         {
-            browserCallback = BrowserHost;
+            browserCallback = browserEventHandler;
             _browserLogger = browserLogger;
         }
 
